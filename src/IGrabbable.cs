@@ -1,0 +1,7 @@
+/// <summary>
+/// Something that can be grabbed.
+/// </summary>
+public interface IGrabbable
+{
+	void Grab();
+}
