@@ -65,15 +65,20 @@ namespace AI
 
         private void OnEnable()
         {
-            // The duplicate component is destroyed, but Instance is still overwritten with it on
-            // the next line.
+            // The duplicate component is destroyed, and the first one stays the Instance.
             if (Instance)
             {
                 Debug.LogError("Multiple Instances of AIManager, deleting...");
                 DestroyImmediate(this);
+                return;
             }
 
             Instance = this;
+        }
+
+        private void Start()
+        {
+            Init();
         }
 
         private void Update()

@@ -212,8 +212,9 @@ namespace Player
                 m_InputInfluence = Mathf.Lerp(0.0f, 1.0f, Extensions.Remap(time, 0.0f, _regainControlDuration, 0.0f, 1.0f));
             }
 
-            // If _regainControlDuration is 0 or less, the loop never runs and the influence stays
-            // at 0.
+            // Full control at the end, also when _regainControlDuration is 0 or less and the loop
+            // never runs.
+            m_InputInfluence = 1.0f;
             m_RegainControlCoroutine = null;
         }
 
