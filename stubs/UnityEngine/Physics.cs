@@ -132,8 +132,8 @@ namespace UnityEngine
             Host.Live<Collider>().Any(c => (layerMask & (1 << c.gameObject.layer)) != 0 && (c.ClosestPoint(position) - position).magnitude < radius);
 
         /// <summary>
-        /// Moves the bodies, sends OnCollisionEnter for each sphere that begins to overlap another
-        /// collider, then pushes bodies out of static colliders.
+        /// Moves the bodies, pushes them out of static colliders, and sends OnCollisionEnter for
+        /// each sphere that began to overlap another collider.
         /// </summary>
         internal static void Step(float dt)
         {
@@ -165,17 +165,16 @@ namespace UnityEngine
                 }
             }
 
-            var touching = contacts.Select(c => ((Collider)c.a, c.b)).ToHashSet();
-            foreach (var c in contacts.Where(c => !s_touching.Contains((c.a, c.b))))
+            // Impulses are taken at impact; the messages go out once bodies stand clear of static
+            // colliders, so a body resting on the floor reports no fall speed.
+            var entered = contacts.Where(c => !s_touching.Contains((c.a, c.b))).Select(c =>
             {
                 // Closing speed times the reduced mass; a kinematic or static side has infinite mass.
                 float closing = System.MathF.Max(0, Vector3.Dot(Velocity(c.bodyA) - Velocity(c.bodyB), c.normal));
-                var impulse = c.normal * closing / ((c.bodyA ? 1 / c.bodyA.mass : 0) + (c.bodyB ? 1 / c.bodyB.mass : 0));
-                Send(c.a, c.b, c.point, impulse);
-                Send(c.b, c.a, c.point, impulse);
-            }
+                return (c.a, c.b, c.point, impulse: c.normal * closing / ((c.bodyA ? 1 / c.bodyA.mass : 0) + (c.bodyB ? 1 / c.bodyB.mass : 0)));
+            }).ToList();
             s_touching.Clear();
-            s_touching.UnionWith(touching);
+            s_touching.UnionWith(contacts.Select(c => ((Collider)c.a, c.b)));
 
             foreach (var c in contacts.Where(c => !c.a.GetComponent<Rigidbody>() || !c.b.GetComponent<Rigidbody>()))
             {
@@ -183,6 +182,12 @@ namespace UnityEngine
                 var outward = c.bodyA ? -c.normal : c.normal;
                 body.transform.position += outward * c.depth;
                 body.velocity -= outward * System.MathF.Min(0, Vector3.Dot(body.velocity, outward));
+            }
+
+            foreach (var c in entered)
+            {
+                Send(c.a, c.b, c.point, c.impulse);
+                Send(c.b, c.a, c.point, c.impulse);
             }
         }
 
