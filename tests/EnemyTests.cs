@@ -94,6 +94,36 @@ namespace Tests
         }
 
         [Fact]
+        public void HealthRefillsAndReportsChanges()
+        {
+            var scene = Scene.Build();
+            var changes = new List<(int, int)>();
+            scene.Health.OnHealthChanged += (oldValue, newValue) => changes.Add((oldValue, newValue));
+            Assert.True(scene.Health.ApplyDamage(30));
+            Assert.Equal(70, scene.Health.CurrentHealth);
+
+            scene.Health.enabled = false;
+            scene.Health.enabled = true;
+            Assert.Equal(new[] { (100, 70), (70, 100) }, changes);
+        }
+
+        [Fact]
+        public void HealthCapsHealAndDepletesOnce()
+        {
+            var scene = Scene.Build();
+            int depleted = 0;
+            scene.Health.OnHealthDepleted += () => depleted++;
+            scene.Health.ApplyDamage(20);
+            scene.Health.ApplyHeal(50);
+            Assert.Equal(100, scene.Health.CurrentHealth);
+
+            Assert.True(scene.Health.ApplyDamage(150));
+            Assert.Equal(0, scene.Health.CurrentHealth);
+            Assert.False(scene.Health.ApplyDamage(10));
+            Assert.Equal(1, depleted);
+        }
+
+        [Fact]
         public void CollisionDamageFollowsImpulse()
         {
             var scene = Scene.Build();
