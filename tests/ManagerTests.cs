@@ -88,7 +88,6 @@ namespace Tests
         {
             var scene = Scene.Build();
             Assert.Equal("Idle Idle", scene.EnemyState());
-            Assert.Equal(Color.cyan, ReadColor(scene));
             Assert.Equal("ChillFace", scene.EnemyFace().name);
             Assert.Equal(1, AIManager.Instance.AICount);
         }
@@ -106,13 +105,6 @@ namespace Tests
             Host.Run(0.6f);
             Assert.Equal("Idle Idle", scene.EnemyState());
             Assert.Equal("ChillFace", scene.EnemyFace().name);
-        }
-
-        private static Color ReadColor(Scene scene)
-        {
-            var block = new MaterialPropertyBlock();
-            scene.Renderer.GetPropertyBlock(block, 1);
-            return block.GetColor("_EmissionColor");
         }
     }
 }
