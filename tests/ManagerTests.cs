@@ -53,6 +53,12 @@ namespace Tests
             Assert.False(second);
             Assert.Same(scene.Manager, AIManager.Instance);
 
+            // Disabling and enabling the only manager is no duplicate.
+            scene.Manager.enabled = false;
+            scene.Manager.enabled = true;
+            Assert.True(scene.Manager);
+            Assert.Same(scene.Manager, AIManager.Instance);
+
             scene.Player.transform.position = new Vector3(0, 0.5f, -45);
             Host.Run(0.1f);
             Assert.StartsWith("Combat", scene.EnemyState());

@@ -30,6 +30,12 @@ namespace Tests
             scene.Movement.OnMove(Scene.Input(new Vector2(0, 1)));
             Host.Run(2);
             Assert.Equal("(10.00, 0.00, 0.00)", scene.PlayerBody.velocity.ToString());
+
+            // A look delta is per frame, so a short frame turns as far as a long one.
+            scene.Movement.OnLook(Scene.Input(new Vector2(10, 0)));
+            Host.Frame(0.01f);
+            scene.Movement.OnLook(Scene.Input(Vector2.zero));
+            Assert.Equal(91, scene.Player.transform.rotation.eulerAngles.y, 1);
         }
 
         [Fact]

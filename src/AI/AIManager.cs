@@ -65,8 +65,9 @@ namespace AI
 
         private void OnEnable()
         {
-            // The duplicate component is destroyed, and the first one stays the Instance.
-            if (Instance)
+            // The duplicate component is destroyed, and the first one stays the Instance; the first
+            // one being enabled again is no duplicate.
+            if (Instance && Instance != this)
             {
                 Debug.LogError("Multiple Instances of AIManager, deleting...");
                 DestroyImmediate(this);

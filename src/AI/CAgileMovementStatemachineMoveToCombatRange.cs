@@ -5,10 +5,9 @@ namespace AI
 	public class CAgileMovementStatemachineMoveToCombatRange : AgileMovementStatemachine.CStateMachine.IState
 	{
 		/// <summary>
-		/// Starting at zero makes the first path request go out unless the player stands within 1
-		/// unit of the origin.
+		/// Starting at infinity makes the first path request always go out.
 		/// </summary>
-		private Vector3 m_prevPlayerPosition = Vector3.zero;
+		private Vector3 m_prevPlayerPosition = Vector3.positiveInfinity;
 		private float m_refreshPlayerPositionTimer;
 
 		public CAgileMovementStatemachineMoveToCombatRange(AgileMovementStatemachine.CStateMachine stateMachine) : base(stateMachine)
@@ -18,7 +17,7 @@ namespace AI
 		{
 			// Zero timer makes the first Update act immediately.
 			m_refreshPlayerPositionTimer = 0.0f;
-			m_prevPlayerPosition = Vector3.zero;
+			m_prevPlayerPosition = Vector3.positiveInfinity;
 			StateMachine.Owner.Weapon.OnAttackStarted += OnAttackStarted;
 			StateMachine.Owner.Animator.SetBool(StateMachine.Propeties.AnimationMoveTrigger, true);
 		}

@@ -21,7 +21,7 @@ namespace Player
         [SerializeField, Min(0)] private LayerMask m_GroundedLayerMask = default;
 
         [Space]
-        [SerializeField, Min(0)] private float m_RotationSpeed = 5.0f;
+        [SerializeField, Min(0)] private float m_RotationSpeed = 0.1f;
         [SerializeField, Min(0)] private float m_MaxRotation = 90.0f;
 
         [Space]
@@ -63,9 +63,9 @@ namespace Player
 
         private void Update()
         {
-            // Look input is a per-frame delta, scaled by frame time; for example a speed of 5, a
-            // frame of 0.02 s and a delta of 10 give 1 degree.
-            var rotationDelta = m_RotationSpeed * Time.deltaTime * m_LookDelta;
+            // Look input is a per-frame delta, so it is not scaled by frame time again; for example
+            // a speed of 0.1 and a delta of 10 give 1 degree.
+            var rotationDelta = m_RotationSpeed * m_LookDelta;
 
             RotateToward(rotationDelta.x);
             RotateCamera(rotationDelta.y);
