@@ -51,7 +51,7 @@ namespace AI
 			/// Properties object is shared with the module, so edits in the inspector affect all
 			/// machines created from it.
 			/// </summary>
-			public CProperties Propeties { get; private set; }
+			public CProperties Properties { get; private set; }
 
 			public CAgileMovementStatemachineMoveToCombatRange MoveToCombatRange { get; private set; }
 			public CAgileMovementStatemachineMoveInsideCombatRange MoveInsideCombatRange { get; private set; }
@@ -61,7 +61,7 @@ namespace AI
 			public CStateMachine(AIController owner, CProperties properties)
 			{
 				Owner = owner;
-				Propeties = properties;
+				Properties = properties;
 			}
 
 			public override void Start()

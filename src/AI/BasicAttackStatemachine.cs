@@ -29,7 +29,7 @@ namespace AI
         public class CStateMachine : IStateMachine
         {
             public AIController Owner { get; private set; }
-            public CProperties Propeties { get; private set; }
+            public CProperties Properties { get; private set; }
 
             public CBasicAttackStatemachineNotAttacking NotAttacking { get; private set; }
             public CBasicAttackStatemachineAttacking Attacking { get; private set; }
@@ -56,7 +56,7 @@ namespace AI
             public CStateMachine(AIController owner, CProperties properties)
             {
                 Owner = owner;
-                Propeties = properties;
+                Properties = properties;
 
             }
 

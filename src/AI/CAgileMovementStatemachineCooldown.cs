@@ -13,7 +13,7 @@ namespace AI
 		/// </summary>
 		public override void Enter()
 		{
-			m_cooldown = StateMachine.Propeties.PostAttackCooldown;
+			m_cooldown = StateMachine.Properties.PostAttackCooldown;
 		}
 
 		public override void Exit()

@@ -14,12 +14,12 @@ namespace AI
 		public override void Enter()
 		{
 			StateMachine.Owner.Weapon.OnAttackStarted += OnAttackStarted;
-			StateMachine.Owner.Animator.SetBool(StateMachine.Propeties.AnimationMoveTrigger, true);
+			StateMachine.Owner.Animator.SetBool(StateMachine.Properties.AnimationMoveTrigger, true);
 		}
 
 		public override void Exit()
 		{
-			StateMachine.Owner.Animator.SetBool(StateMachine.Propeties.AnimationMoveTrigger, false);
+			StateMachine.Owner.Animator.SetBool(StateMachine.Properties.AnimationMoveTrigger, false);
 			StateMachine.Owner.Weapon.OnAttackStarted -= OnAttackStarted;
 			if (StateMachine.Owner.NavMeshAgent.isActiveAndEnabled)
 			{
@@ -30,7 +30,7 @@ namespace AI
 		{
 			// remainingDistance is 0 before any destination is set, so a point is picked on the
 			// first Update.
-			if (StateMachine.Owner.NavMeshAgent.remainingDistance <= StateMachine.Propeties.PickNewDestinationDistanceThreshold)
+			if (StateMachine.Owner.NavMeshAgent.remainingDistance <= StateMachine.Properties.PickNewDestinationDistanceThreshold)
 			{
 				Vector3 playerPos = AIManager.Instance.Player.transform.position;
 				// Direction from player to enemy; new points must lie on the same side so the
@@ -42,8 +42,8 @@ namespace AI
 					randomDir = new Vector3(randomDir.x, 0.0f, randomDir.y);
 					// Radius = Min + r*(Desired - Min) with r the random length, e.g. r 0.5 gives
 					// 20 + 0.5*10 = 25 units.
-					newPoint = randomDir.normalized * StateMachine.Propeties.MinDesiredCombatRange;
-					newPoint += randomDir * (StateMachine.Propeties.DesiredCombatRange - StateMachine.Propeties.MinDesiredCombatRange);
+					newPoint = randomDir.normalized * StateMachine.Properties.MinDesiredCombatRange;
+					newPoint += randomDir * (StateMachine.Properties.DesiredCombatRange - StateMachine.Properties.MinDesiredCombatRange);
 					newPoint += playerPos;
 
 				} while (Vector3.Dot(startDir, newPoint - playerPos) < 0.0f);
@@ -56,7 +56,7 @@ namespace AI
 			{
 				return;
 			}
-			m_refreshPlayerPositionTimer = StateMachine.Propeties.MoveToCombatRangeUpdatePlayerPositionTick;
+			m_refreshPlayerPositionTimer = StateMachine.Properties.MoveToCombatRangeUpdatePlayerPositionTick;
 
 			// Losing sight sends the enemy back to pathing toward the player.
 			if (!StateMachine.Owner.IsLOSToPlayerFree())

@@ -19,12 +19,12 @@ namespace AI
 			m_refreshPlayerPositionTimer = 0.0f;
 			m_prevPlayerPosition = Vector3.positiveInfinity;
 			StateMachine.Owner.Weapon.OnAttackStarted += OnAttackStarted;
-			StateMachine.Owner.Animator.SetBool(StateMachine.Propeties.AnimationMoveTrigger, true);
+			StateMachine.Owner.Animator.SetBool(StateMachine.Properties.AnimationMoveTrigger, true);
 		}
 
 		public override void Exit()
 		{
-			StateMachine.Owner.Animator.SetBool(StateMachine.Propeties.AnimationMoveTrigger, false);
+			StateMachine.Owner.Animator.SetBool(StateMachine.Properties.AnimationMoveTrigger, false);
 			StateMachine.Owner.Weapon.OnAttackStarted -= OnAttackStarted;
 			// SetDestination on an inactive agent is invalid, so the stop-in-place request is
 			// guarded.
@@ -40,19 +40,19 @@ namespace AI
 			{
 				return;
 			}
-			m_refreshPlayerPositionTimer = StateMachine.Propeties.MoveToCombatRangeUpdatePlayerPositionTick;
+			m_refreshPlayerPositionTimer = StateMachine.Properties.MoveToCombatRangeUpdatePlayerPositionTick;
 
 			Vector3 playerPos = AIManager.Instance.Player.transform.position;
 			Vector3 dirToPlayer = playerPos - StateMachine.Owner.transform.position;
 			// Needs both a clear line of sight and distance within DesiredCombatRange, compared
 			// squared to avoid a square root.
-			if (StateMachine.Owner.IsLOSToPlayerFree() && (dirToPlayer.sqrMagnitude <= (StateMachine.Propeties.DesiredCombatRange * StateMachine.Propeties.DesiredCombatRange)))
+			if (StateMachine.Owner.IsLOSToPlayerFree() && (dirToPlayer.sqrMagnitude <= (StateMachine.Properties.DesiredCombatRange * StateMachine.Properties.DesiredCombatRange)))
 			{
 				StateMachine.ChangeState(StateMachine.MoveInsideCombatRange);
 			}
 			else
 			{
-				if ((m_prevPlayerPosition - playerPos).sqrMagnitude >= (StateMachine.Propeties.PlayerMoveDistanceForPathRecalculation * StateMachine.Propeties.PlayerMoveDistanceForPathRecalculation))
+				if ((m_prevPlayerPosition - playerPos).sqrMagnitude >= (StateMachine.Properties.PlayerMoveDistanceForPathRecalculation * StateMachine.Properties.PlayerMoveDistanceForPathRecalculation))
 				{
 					StateMachine.Owner.NavMeshAgent.SetDestination(playerPos);
 					m_prevPlayerPosition = playerPos;

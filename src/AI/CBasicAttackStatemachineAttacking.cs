@@ -14,14 +14,14 @@ namespace AI
             // synchronously inside BeginAttack would not be seen.
             StateMachine.Owner.Weapon.BeginAttack(AIManager.Instance.Player.transform);
             StateMachine.Owner.Weapon.OnAttackFinished += OnAttackFinished;
-            StateMachine.Owner.Animator.SetBool(StateMachine.Propeties.AnimationChargeTrigger, true);
+            StateMachine.Owner.Animator.SetBool(StateMachine.Properties.AnimationChargeTrigger, true);
         }
 
         public override void Exit()
         {
             // Exit aborts the weapon even after a normal finish, so AbortAttack must accept an
             // attack that has already ended.
-            StateMachine.Owner.Animator.SetBool(StateMachine.Propeties.AnimationChargeTrigger, false);
+            StateMachine.Owner.Animator.SetBool(StateMachine.Properties.AnimationChargeTrigger, false);
             StateMachine.Owner.Weapon.OnAttackFinished -= OnAttackFinished;
             StateMachine.Owner.Weapon.AbortAttack();
         }
@@ -32,8 +32,8 @@ namespace AI
 
         private void OnAttackFinished()
         {
-            StateMachine.Owner.Animator.SetBool(StateMachine.Propeties.AnimationChargeTrigger, false);
-            StateMachine.Owner.Animator.SetTrigger(StateMachine.Propeties.AnimationShootTrigger);
+            StateMachine.Owner.Animator.SetBool(StateMachine.Properties.AnimationChargeTrigger, false);
+            StateMachine.Owner.Animator.SetTrigger(StateMachine.Properties.AnimationShootTrigger);
             // The shoot trigger fires before the state changes, so Exit then clears the charge
             // bool again.
             StateMachine.ChangeState(StateMachine.Cooldown);

@@ -15,7 +15,7 @@ namespace AI
         public override void Enter()
         {
             // The timer restarts each time the state is entered and counts down by frame time.
-            m_time = StateMachine.Propeties.AttackCooldownDuration;
+            m_time = StateMachine.Properties.AttackCooldownDuration;
         }
 
         public override void Exit()

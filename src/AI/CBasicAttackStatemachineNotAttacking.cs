@@ -38,7 +38,7 @@ namespace AI
             // line-of-sight check.
             var sqrDistance = (AIManager.Instance.Player.transform.position - StateMachine.Owner.transform.position).sqrMagnitude;
 
-            return sqrDistance <= StateMachine.Propeties.AttackRange * StateMachine.Propeties.AttackRange;
+            return sqrDistance <= StateMachine.Properties.AttackRange * StateMachine.Properties.AttackRange;
         }
     }
 }
