@@ -189,7 +189,7 @@ namespace AI
             }
         }
 
-        public ParticleSystem Damageffect
+        public ParticleSystem DamageEffect
         {
             get
             {

@@ -103,7 +103,7 @@ namespace AI
 			// Only decreases play the damage effect; heals and unchanged values do not.
 			if (newValue < oldValue)
 			{
-				StateMachine.Owner.Damageffect.Play();
+				StateMachine.Owner.DamageEffect.Play();
 			}
 		}
 	}
