@@ -102,14 +102,14 @@ namespace AI
             }
 
             m_aiList.Add(ai);
-            NotifyListnersAIAddedRemoved(ai, true);
+            NotifyListenersAIAddedRemoved(ai, true);
         }
 
         public void UnregisterAI(AIController ai)
         {
             if (m_aiList.Remove(ai))
             {
-                NotifyListnersAIAddedRemoved(ai, false);
+                NotifyListenersAIAddedRemoved(ai, false);
             }
         }
 
@@ -181,7 +181,7 @@ namespace AI
             }
         }
 
-        private void NotifyListnersAIAddedRemoved(AIController ai, bool added)
+        private void NotifyListenersAIAddedRemoved(AIController ai, bool added)
         {
             for (int i = m_listeners.Count - 1; i >= 0; i--)
             {
