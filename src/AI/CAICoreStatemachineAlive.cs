@@ -87,7 +87,7 @@ namespace AI
 			{
 				// When physics ends, combat resumes only if the player is still within combat
 				// distance.
-				m_subStatemachine.ChangeState(AIManager.Instance.IsPlayerInCombatDistance(StateMachine.Owner) ? (IState)m_subStatemachine.Combat : m_subStatemachine.Idle);
+				m_subStatemachine.ChangeState(AIManager.Instance.IsPlayerInCombatDistance(StateMachine.Owner) ? m_subStatemachine.Combat : m_subStatemachine.Idle);
 			}
 		}
 
